@@ -1,7 +1,6 @@
 using System.Resources;
 
 using Agilent.SA.AppCommon;
-using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Measurements.VSA;
 using Agilent.SA.UI.VSA.Common;

@@ -4,14 +4,11 @@ using System.Windows.Forms;
 
 using Keysight.SA.Data;
 
-using Agilent.SA.Exceptions;
 using Agilent.SA.UI.VSA.Common;
 using Agilent.SA.AppCommon;
-using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Measurements.VSA;
 using Agilent.SA.Measurements;
-using Agilent.SA.Measurements.Media;
 
 namespace Agilent.SA.IdenVsa
 {
@@ -92,7 +89,7 @@ namespace Agilent.SA.IdenVsa
         }
 
         /// <summary>
-        /// Carrier configuration is enabled only for InRand and OutWiden. Color code is enabled
+        /// Carrier configuration is enabled only for InWiden and OutWiden. Color code is enabled
         /// only for the four InRes-family formats. Every other format disables both keys.
         /// </summary>
         private void UpdateKey()
@@ -101,7 +98,7 @@ namespace Agilent.SA.IdenVsa
             // The cast assumes the SlotFormat parameter exists and holds an IdenSlotFormat value;
             // a missing entry throws here.
             IdenSlotFormat idenBoundType = (IdenSlotFormat)boundType.Value;
-            if ( idenBoundType == IdenSlotFormat.InRand ||
+            if ( idenBoundType == IdenSlotFormat.InWiden ||
                  idenBoundType == IdenSlotFormat.OutWiden )
             {
                 _carrierCfg.Enabled = true;

@@ -10,24 +10,17 @@ using Agilent.SA.AppCommon;
 using Agilent.SA.Application;
 using Agilent.SA.Application.Controls;
 using Agilent.SA.Display;
-using Agilent.SA.Display.Controls;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.InstInterfaces.Controls;
 using Agilent.SA.Measurements;
 using Agilent.SA.Measurements.Vector;
-using Agilent.SA.Measurements.Vector.Display;
 using Agilent.SA.Measurements.Iden;
 using Agilent.SA.Measurements.IdenPower;
 using Agilent.SA.Measurements.MonitorSpectrum;
 using Agilent.SA.Measurements.MotoTalk;
 using Agilent.SA.Measurements.VSA;
 using Agilent.SA.Measurements.VSA.Display;
-using Agilent.SA.Printing;
-using Agilent.SA.UI.VSA.Common;
 using Agilent.SA.UI.VSA.SoftPanels;
 
-using Keysight.Ccl.Licensing;
-using Keysight.SA.Data;
 
 
 namespace Agilent.SA.IdenVsa

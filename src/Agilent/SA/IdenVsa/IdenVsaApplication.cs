@@ -5,38 +5,25 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 
-using Agilent.SA.Absa.Global;
 using Agilent.SA.AppCommon;
 using Agilent.SA.Application;
-using Agilent.SA.Application.Controls;
-using Agilent.SA.Domain;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LogicalLicenseInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.LogicalLicenses.Iden;
 using Agilent.SA.Measurements;
-using Agilent.SA.Measurements.Aclr;
 using Agilent.SA.Measurements.Vector;
 using Agilent.SA.Measurements.Iden;
 using Agilent.SA.Measurements.IdenPower;
 using Agilent.SA.Measurements.MonitorSpectrum;
 using Agilent.SA.Measurements.MotoTalk;
-using Agilent.SA.Measurements.Vsa;
 using Agilent.SA.Measurements.VSA;
-using Agilent.SA.Physics;
-using Agilent.SA.Printing;
 using Agilent.SA.Trigger;
 using Agilent.SA.Types;
-using Agilent.SA.UI.VSA.Common;
-using Agilent.SA.Measurements.Mts;
 using Agilent.SA.Utils;
 
-using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Data;
-using Keysight.SA.Data.VSA;
-using Keysight.SA.Trace;
-using Keysight.SA.File.Snp;
 
 namespace Agilent.SA.IdenVsa
 {
@@ -62,7 +49,13 @@ namespace Agilent.SA.IdenVsa
             // Help context used only for search help.
             this.HelpContext = 29985;     //Use IDEN helpContext for search helps only
 
+            this.InitVsaApplicationCommon(DataDictionary);
             this.InitializeDataObjects();
+            this.InitializeParameterSharing();
+
+            ILogicalLicenseInfo licenseInfo = GetLicenseInfo;
+            if (licenseInfo != null)
+                licenseInfo.StateChanged += IdenVsaLicense_StateChanged;
         }
 
         void InitVsaApplicationCommon(IDataDictionary dict)

@@ -1,7 +1,5 @@
 using Agilent.SA.Application.Controls;
 using Agilent.SA.Application;
-using Agilent.SA.Drawing;
-using Agilent.SA.Utils;
 using Agilent.SA.Measurements.VSA;
 
 namespace Agilent.SA.Measurements.MonitorSpectrum

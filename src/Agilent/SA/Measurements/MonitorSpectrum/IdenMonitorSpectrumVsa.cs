@@ -2,8 +2,6 @@ using System;
 
 using Keysight.SA.Data;
 
-using Agilent.SA.Exceptions;
-using Agilent.SA.InstInterfaces;
 using Agilent.SA.Application;
 using Agilent.SA.Measurements;
 using Agilent.SA.Measurements.VSA;

@@ -1,10 +1,6 @@
 using Agilent.SA.Application;
-using Agilent.SA.Measurements.Logging;
 using Agilent.SA.Measurements.VSA;
-using Agilent.SA.SystemInternal;
-using Agilent.SA.InstInterfaces;
 using N = Keysight.SA.Data;
-using NUtils = Keysight.SA.Utils;
 
 namespace Agilent.SA.Measurements.MonitorSpectrum
 {

@@ -6,59 +6,13 @@ using Agilent.SA.Application;
 using Agilent.SA.Utils;
 using Agilent.SA.Measurements;
 using Agilent.SA.Measurements.VSA;
-using Agilent.SA.Drawing;
-using Agilent.SA.InstInterfaces;
-using Agilent.SA.InstInterfaces.State;
-using Agilent.SA.FirmwareComm;
 using Agilent.SA.Types;
-using Agilent.SA.SystemInternal;
 
 using Common.DR;
 using N = Keysight.SA.Data;
-using NUtils = Keysight.SA.Utils;
 
 namespace Agilent.SA.Measurements.MonitorSpectrum
 {
-    #region IdenSpecGateDelayDepInfo
-
-    /// <summary>
-    /// Keeps gate delay in step with the slot format; it is listed as a superior so the delay is
-    /// recomputed after a slot format change.
-    /// </summary>
-    internal class IdenSpecGateDelayDepInfo : DataObjDepInfo
-    {
-        private static Type[] m_superiors =
-        {                                                  
-			typeof (IdenSlotFmtDepInfo),
-		};
-
-        private IdenMonitorSpectrum _meas;
-        N.IEnumParameter _slotFmt;
-        N.IEnumParameter _carrConf;
-        N.ITimeParameter _gateDelay;
-
-        public IdenSpecGateDelayDepInfo(IdenMonitorSpectrum meas)
-            : base((N.ITimeParameter) meas.DataDictionary["GateDelay"], meas.DataDictionary, m_superiors)
-        {
-            _meas = meas;
-            _slotFmt = _data[NameStringSharedIden.SlotFormat] as N.IEnumParameter;
-            _carrConf = _data[NameStringSharedIden.CarrierConfig] as N.IEnumParameter;
-            _gateDelay = _data["GateDelay"] as N.ITimeParameter;
-        }
-
-        public override void Adjust()
-        {
-            base.Adjust();
-            // The delay is derived only from the data dictionary, so it is overwritten on every
-            // adjustment and a value set directly by the user does not persist past the next slot
-            // format change.
-            _gateDelay.Value = IdenHelper.GetGateDelay(_data);
-        }
-    }
-
-    #endregion
-
-
     #region IdenSpecSpanDepInfo
 
     /// <summary>

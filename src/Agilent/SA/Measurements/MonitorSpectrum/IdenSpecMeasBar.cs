@@ -7,16 +7,12 @@ using System.ComponentModel;
 using Agilent.SA.Utils;
 using Agilent.SA.Measurements;
 using Agilent.SA.Measurements.VSA;
-using Agilent.SA.Application;
 using Agilent.SA.Application.Controls;
 using Agilent.SA.Application.Layout;
-using Agilent.SA.SystemInternal;
 using Agilent.SA.Measurements.MonitorSpectrum;
 using Common.DR;
 
 using N = Keysight.SA.Data;
-using NUtils = Keysight.SA.Utils;
-using NDrawing = Keysight.SA.Drawing;
 
 namespace Agilent.SA.Measurements.MonitorSpectrum
 {
@@ -144,23 +140,23 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         {
             switch ((IdenSlotFormat) ((N.IDataObject) m_slotFmt).Value)
             {
-                case IdenSlotFormat.InRandom:
+                case IdenSlotFormat.InRand:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
                     this.CellF2 = "InRand";
                     break;
-                case IdenSlotFormat.InReserved:
+                case IdenSlotFormat.InRes:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
                     this.CellF2 = "InRes";
                     break;
-                case IdenSlotFormat.InReservedE61:
+                case IdenSlotFormat.InResE61:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
                     this.CellF2 = "InResE61";
                     break;
-                case IdenSlotFormat.InReservedNew61:
+                case IdenSlotFormat.InResNew61:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
                     this.CellF2 = "InResNew61";
                     break;
-                case IdenSlotFormat.InReservedNew61T:
+                case IdenSlotFormat.InResNew61_T:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
                     this.CellF2 = "InResNew61T";
                     break;
@@ -188,25 +184,25 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
             }
 
             // The carrier width is shown only for WiDEN formats; for iDEN formats the carrier
-            // configuration is ignored. Example: OutWiden with Khz50 gives "OutWiDEN 50kHz".
+            // configuration is ignored. Example: OutWiden with W50kHz gives "OutWiDEN 50kHz".
             if ((IdenSlotFormat) ((N.IDataObject) this.m_slotFmt).Value == IdenSlotFormat.InWiden
                 || (IdenSlotFormat) ((N.IDataObject) this.m_slotFmt).Value == IdenSlotFormat.OutWiden)
             {
                 switch ((WidenCarrierConfig) ((N.IDataObject) this.m_carrConf).Value)
                 {
-                    case WidenCarrierConfig.Khz25:
+                    case WidenCarrierConfig.W25kHz:
                         this.CellF2 = this.CellF2 + " 25kHz";
                         break;
-                    case WidenCarrierConfig.Khz50:
+                    case WidenCarrierConfig.W50kHz:
                         this.CellF2 = this.CellF2 + " 50kHz";
                         break;
-                    case WidenCarrierConfig.Khz50Out:
+                    case WidenCarrierConfig.W50kHzOuter:
                         this.CellF2 = this.CellF2 + " 50kHz Out";
                         break;
-                    case WidenCarrierConfig.Khz75:
+                    case WidenCarrierConfig.W75kHz:
                         this.CellF2 = this.CellF2 + " 75kHz";
                         break;
-                    case WidenCarrierConfig.Khz100:
+                    case WidenCarrierConfig.W100kHz:
                         this.CellF2 = this.CellF2 + " 100kHz";
                         break;
                 }

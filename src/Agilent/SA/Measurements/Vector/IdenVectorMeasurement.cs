@@ -6,11 +6,9 @@ using Agilent.Physics;
 
 using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.Exceptions;
 using Agilent.SA.Measurements;
 using Agilent.SA.Measurements.VSA;
 using Agilent.SA.Measurements.Vector;
-using Agilent.SA.Measurements.Media;
 
 using Agilent.SA.Measurements.Misc;
 
