@@ -95,10 +95,10 @@ namespace Agilent.SA.Application
             }
         }
 
+        /// <summary>Runs the measurement; the host itself starts only enabled ones.</summary>
         public virtual void Start()
         {
-            if (Enabled)
-                State = MeasState.Running;
+            State = MeasState.Running;
         }
 
         public virtual void Pause()
@@ -250,13 +250,21 @@ namespace Agilent.SA.Application
                     continue;
                 param.ValueChanged += delegate
                 {
-                    foreach (IMeasurement other in app.Measurements.Values)
-                    {
-                        IParameter copy = ((DataDictionary)other.DataDictionary).Own(key) as IParameter;
-                        if (other != meas && copy != null)
-                            copy.Value = param.Value;
-                    }
+                    if (!app.IsPresetting)
+                        Copy(app, meas, key);
                 };
+            }
+        }
+
+        /// <summary>Copies the key's value from one measurement to the others that have it.</summary>
+        internal static void Copy(VsaApplicationBase app, IMeasurement meas, string key)
+        {
+            IParameter param = (IParameter)((DataDictionary)meas.DataDictionary).Own(key);
+            foreach (IMeasurement other in app.Measurements.Values)
+            {
+                IParameter copy = ((DataDictionary)other.DataDictionary).Own(key) as IParameter;
+                if (other != meas && copy != null)
+                    copy.Value = param.Value;
             }
         }
     }
@@ -332,11 +340,33 @@ namespace Agilent.SA.Application
                 meas.Enabled = false;
         }
 
+        internal bool IsPresetting { get; private set; }
+
+        /// <summary>
+        /// The application's defaults back and each measurement preset; then the current
+        /// measurement's shared values are copied to the others.
+        /// </summary>
         public virtual void Preset(bool ieee)
         {
-            MeasurementBase.ResetToDefaults(DataDictionary);
-            foreach (IMeasurement meas in Measurements.Values)
-                meas.Preset();
+            IsPresetting = true;
+            try
+            {
+                MeasurementBase.ResetToDefaults(DataDictionary);
+                foreach (IMeasurement meas in Measurements.Values)
+                    meas.Preset();
+            }
+            finally
+            {
+                IsPresetting = false;
+            }
+            if (ConfiguredSharing != null && CurrentMeasurement != null)
+            {
+                foreach (string key in ConfiguredSharing.Keys)
+                {
+                    if (((DataDictionary)CurrentMeasurement.DataDictionary).Own(key) != null)
+                        StateSharing.Copy(this, CurrentMeasurement, key);
+                }
+            }
         }
 
         public void Start()

@@ -88,7 +88,7 @@ namespace Agilent.SA.Measurements.Misc
         }
     }
 
-    /// <summary>Restarts a running measurement when an external gain above it changes.</summary>
+    /// <summary>Aborts and restarts a running or paused measurement when an external gain above it changes.</summary>
     public class ExtGainAbortAndRestartDepInfo : DataObjDepInfo
     {
         private readonly MeasurementBase _meas;
@@ -101,7 +101,7 @@ namespace Agilent.SA.Measurements.Misc
 
         public override void Adjust()
         {
-            if (_meas.State == MeasState.Running)
+            if (_meas.State != MeasState.Idle)
                 _meas.Start();
         }
     }
