@@ -113,6 +113,13 @@ namespace Agilent.SA.AppCommon
             Panel?.Owner?.SetContext(info);
         }
 
+        /// <summary>Sets the parameter to the choice after its value, the first after the last.</summary>
+        protected static void StepToNext(IParameter param, List<KeyValuePair<object, string>> choices)
+        {
+            int index = choices.FindIndex(c => Equals(c.Key, param.Value));
+            param.Value = choices[(index + 1) % choices.Count].Key;
+        }
+
         protected static string Show(object value, IList<KeyValuePair<object, string>> labels)
         {
             foreach (KeyValuePair<object, string> entry in labels)
@@ -153,8 +160,7 @@ namespace Agilent.SA.AppCommon
 
         public override void Press()
         {
-            int index = _elements.FindIndex(e => Equals(e.Key, SelectedEnumParameter.Value));
-            SelectedEnumParameter.Value = _elements[(index + 1) % _elements.Count].Key;
+            StepToNext(SelectedEnumParameter, _elements);
         }
     }
 
@@ -180,15 +186,10 @@ namespace Agilent.SA.AppCommon
         public override void Press()
         {
             if (ButtonStyle == OneOfNBranchStyle.Wrap)
-            {
-                int index = Members.FindIndex(m => Equals(m.Key, Param.Value));
-                Param.Value = Members[(index + 1) % Members.Count].Key;
-            }
+                StepToNext(Param, Members);
             else
-            {
                 Open(BranchContext ?? new SoftPanelActivationInfo(typeof(RegisterNameOneOfNMenuPanelInfo),
                     new object[] { this, null, null }));
-            }
         }
     }
 
