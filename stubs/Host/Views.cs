@@ -262,12 +262,6 @@ namespace Agilent.SA.Application.Controls
         public IMeasurement Measurement { get; private set; }
         public EventConnectionManager EventConnectionManager { get; } = new EventConnectionManager();
 
-        /// <summary>The shown value of a parameter, by key.</summary>
-        public string ShownValue(string key)
-        {
-            return _list.Items.Cast<ListViewItem>().First(i => i.Text == key).SubItems[1].Text;
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)
