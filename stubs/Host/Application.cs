@@ -207,10 +207,7 @@ namespace Agilent.SA.Application
     {
         public SharingInfo(string sharedKey, object group, bool toOthers, bool fromOthers, object converter)
         {
-            SharedKey = sharedKey;
         }
-
-        public string SharedKey { get; private set; }
     }
 
     public class SharingTable : Dictionary<string, SharingInfo>

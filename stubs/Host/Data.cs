@@ -147,10 +147,7 @@ namespace Keysight.SA.Data
     {
         public FixedAccuracy(int digits)
         {
-            Digits = digits;
         }
-
-        public int Digits { get; private set; }
     }
 
     /// <summary>An action without a value, such as a key press or a SCPI command.</summary>

@@ -152,19 +152,18 @@ namespace Common.DR
         {
             List<DataObjDepInfo> ordered = new List<DataObjDepInfo>();
             foreach (DataObjDepInfo info in _infos.Where(infos.Contains))
-                Place(info, infos, ordered, new HashSet<DataObjDepInfo>());
+                Place(info, infos, ordered);
             return ordered;
         }
 
-        private void Place(DataObjDepInfo info, List<DataObjDepInfo> infos, List<DataObjDepInfo> ordered,
-            HashSet<DataObjDepInfo> visiting)
+        private void Place(DataObjDepInfo info, List<DataObjDepInfo> infos, List<DataObjDepInfo> ordered)
         {
-            if (ordered.Contains(info) || !visiting.Add(info))
+            if (ordered.Contains(info))
                 return;
             foreach (DataObjDepInfo superior in infos)
             {
                 if (superior != info && info.IsBelow(superior))
-                    Place(superior, infos, ordered, visiting);
+                    Place(superior, infos, ordered);
             }
             ordered.Add(info);
         }

@@ -55,8 +55,8 @@ namespace Agilent.SA.InstInterfaces
 namespace Agilent.SA.Types
 {
     public enum ExtGain { Preamp, Ms, Bts }
-    public enum AppLicenseLevel { Basic, Advanced }
-    public enum TriggerSource { FreeRun, Video, External1, Periodic, RFBurst, Alternate }
+    public enum AppLicenseLevel { Basic }
+    public enum TriggerSource { Video, External1, Periodic, RFBurst, Alternate }
     public enum GateDelayCompensation { None, Auto }
     public enum MeasMode { Basic }
 }

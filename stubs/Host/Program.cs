@@ -96,18 +96,11 @@ namespace Xsa.Host
     public static class Program
     {
         [STAThread]
-        public static int Main(string[] args)
+        public static void Main(string[] args)
         {
-            string modeFile = args.Length > 0
+            Mode mode = Mode.Load(args.Length > 0
                 ? args[0]
-                : Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.mode").FirstOrDefault();
-            if (modeFile == null)
-            {
-                Console.Error.WriteLine("usage: xSA.exe [mode file]");
-                return 2;
-            }
-
-            Mode mode = Mode.Load(modeFile);
+                : Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.mode").First());
             Form form = new Form { Text = "xSA - " + mode.Application.Name, Width = 1000, Height = 700 };
             FlowLayoutPanel hostKeys = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40 };
             AddKey(hostKeys, "Mode Setup", mode.ModeSetup);
@@ -129,7 +122,6 @@ namespace Xsa.Host
             form.Controls.Add(hostKeys);
             form.Shown += delegate { new Thread(() => ReadScpi(form, mode)) { IsBackground = true }.Start(); };
             System.Windows.Forms.Application.Run(form);
-            return 0;
         }
 
         private static void AddKey(Control keys, string label, Action press)

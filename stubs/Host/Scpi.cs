@@ -27,11 +27,6 @@ namespace Keysight.Ccl.Api.UI.Scpi
             _commands[header] = action;
         }
 
-        public bool Contains(string header)
-        {
-            return _commands.ContainsKey(header);
-        }
-
         /// <summary>Runs one typed line; an unknown header throws a ScpiException.</summary>
         public void Execute(string line)
         {

@@ -113,7 +113,7 @@ namespace IdenVsaApplication.Tests
                 Assert.Contains("not licensed", Assert.Throws<ScpiException>(() => t.Mode.Scpi.Execute(command)).Message);
             Assert.Equal(MeasState.Idle, t.Vect.State);
             Assert.Contains("Undefined header", Assert.Throws<ScpiException>(() => t.Mode.Scpi.Execute("FOO")).Message);
-            Assert.False(t.Mode.Scpi.Contains(ScpiStrings.SensPowRfPcen));
+            Assert.Throws<ScpiException>(() => t.Mode.Scpi.Execute(ScpiStrings.SensPowRfPcen));
             Assert.NotNull(t.App.DataDictionary["Preselector Center"]);
         }
 

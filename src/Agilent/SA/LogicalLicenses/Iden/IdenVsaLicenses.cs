@@ -1,6 +1,6 @@
 namespace Agilent.SA.LogicalLicenses.Iden
 {
-    public enum IdenVsaLicenseLevel { None, Basic, Advanced }
+    public enum IdenVsaLicenseLevel { None, Basic }
 
     /// <summary>What an iDEN licence grants: its level, hardware and iDEN use, traces and playback.</summary>
     public class IdenVsaLicenses
