@@ -95,12 +95,15 @@ namespace Xsa.Host
 
     public static class Program
     {
+        private static SoftPanelContainer _softPanels;
+
         [STAThread]
         public static void Main(string[] args)
         {
             Mode mode = Mode.Load(args.Length > 0
                 ? args[0]
                 : Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.mode").First());
+            _softPanels = mode.View.SoftPanels;
             Form form = new Form { Text = "xSA - " + mode.Application.Name, Width = 1000, Height = 700 };
             FlowLayoutPanel hostKeys = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40 };
             AddKey(hostKeys, "Mode Setup", mode.ModeSetup);
@@ -152,6 +155,7 @@ namespace Xsa.Host
             {
                 Console.WriteLine("ERROR: " + (e.InnerException ?? e).Message);
             }
+            _softPanels.RefreshKeys();
         }
     }
 }
