@@ -22,7 +22,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
             this.Controls.Add(m_measBar);
 
             // connect the meas bar stuff.
-            (m_measBar as IdenSpecMeasBar).InitializeValueChangedEvents(EventConnectionManager);
+            m_measBar.InitializeValueChangedEvents(EventConnectionManager);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         private IBooleanParameter _gateState;
 
         public IdenSpecGateStateDepInfo(IdenMonitorSpectrum meas) : 
-            base((IParameter)(IBooleanParameter)meas.DataDictionary["GateState"], 
+            base((IBooleanParameter)meas.DataDictionary["GateState"], 
                 meas.DataDictionary, m_superiors)
         {
             _meas = meas;
@@ -67,7 +67,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         private ITimeParameter _gateLen;
 
         public IdenSpecGateLengthDepInfo(IdenMonitorSpectrum meas) :
-            base((IParameter)(ITimeParameter)meas.DataDictionary["GateLength"],
+            base((ITimeParameter)meas.DataDictionary["GateLength"],
                 meas.DataDictionary, m_superiors)
         {
             _meas = meas;
@@ -102,7 +102,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         private ITimeParameter _gateDelay;
 
         public IdenSpecGateDelayDepInfo(IdenMonitorSpectrum meas) :
-            base((IParameter)(ITimeParameter)meas.DataDictionary["GateDelay"],
+            base((ITimeParameter)meas.DataDictionary["GateDelay"],
                 meas.DataDictionary, m_superiors)
         {
             _meas = meas;
@@ -130,7 +130,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         private IdenMonitorSpectrum _meas;
 
         public IdenSlotFmtDepInfo(IdenMonitorSpectrum meas) :
-            base((IParameter)(IEnumParameter)meas.DataDictionary[NameStringSharedIden.SlotFormat],
+            base((IEnumParameter)meas.DataDictionary[NameStringSharedIden.SlotFormat],
                 meas.DataDictionary)
         {
             _meas = meas;
@@ -147,7 +147,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         private IdenMonitorSpectrum _meas;
 
         public WidenCarrierDepInfo(IdenMonitorSpectrum meas) :
-            base((IParameter)(IEnumParameter)meas.DataDictionary[NameStringSharedIden.CarrierConfig],
+            base((IEnumParameter)meas.DataDictionary[NameStringSharedIden.CarrierConfig],
                 meas.DataDictionary)
         {
             _meas = meas;
@@ -174,9 +174,6 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         protected override void InitializeDataObjects()
         {
             base.InitializeDataObjects();
-
-            IEnumParameter slotForm = DataDictionary[NameStringSharedIden.SlotFormat] as IEnumParameter;
-            IEnumParameter carrForm = DataDictionary[NameStringSharedIden.CarrierConfig] as IEnumParameter;
 
             m_gateState.DefaultValue = IdenHelper.UseGate( DataDictionary );
             m_gateState.Value = m_gateState.DefaultValue;

@@ -88,7 +88,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
             catch (Exception e)
             {
                 MessageLogger.Instance.Publish("TdscdmaMeasBar.InitializeDataObject",
-                    EventLogEntryType.Error, e.Message.ToString());
+                    EventLogEntryType.Error, e.Message);
             }
         }
 
@@ -138,7 +138,7 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
         /// </summary>
         private void AdjustSlotCarr()
         {
-            switch ((IdenSlotFormat) ((N.IDataObject) m_slotFmt).Value)
+            switch ((IdenSlotFormat) m_slotFmt.Value)
             {
                 case IdenSlotFormat.InRand:
                     this.CellE2 = NameStringMeasBar.RadioStandard + "iDEN";
@@ -185,10 +185,10 @@ namespace Agilent.SA.Measurements.MonitorSpectrum
 
             // The carrier width is shown only for WiDEN formats; for iDEN formats the carrier
             // configuration is ignored. Example: OutWiden with W50kHz gives "OutWiDEN 50kHz".
-            if ((IdenSlotFormat) ((N.IDataObject) this.m_slotFmt).Value == IdenSlotFormat.InWiden
-                || (IdenSlotFormat) ((N.IDataObject) this.m_slotFmt).Value == IdenSlotFormat.OutWiden)
+            if ((IdenSlotFormat) this.m_slotFmt.Value == IdenSlotFormat.InWiden
+                || (IdenSlotFormat) this.m_slotFmt.Value == IdenSlotFormat.OutWiden)
             {
-                switch ((WidenCarrierConfig) ((N.IDataObject) this.m_carrConf).Value)
+                switch ((WidenCarrierConfig) this.m_carrConf.Value)
                 {
                     case WidenCarrierConfig.W25kHz:
                         this.CellF2 = this.CellF2 + " 25kHz";
