@@ -94,12 +94,12 @@ namespace Agilent.SA.IdenVsa
         /// </summary>
         private void UpdateKey()
         {
-            IEnumParameter boundType = _dataDictionary[NameStringSharedIden.SlotFormat] as IEnumParameter;
+            IEnumParameter slotFormatParam = _dataDictionary[NameStringSharedIden.SlotFormat] as IEnumParameter;
             // The cast assumes the SlotFormat parameter exists and holds an IdenSlotFormat value;
             // a missing entry throws here.
-            IdenSlotFormat idenBoundType = (IdenSlotFormat)boundType.Value;
-            if ( idenBoundType == IdenSlotFormat.InWiden ||
-                 idenBoundType == IdenSlotFormat.OutWiden )
+            IdenSlotFormat slotFormat = (IdenSlotFormat)slotFormatParam.Value;
+            if ( slotFormat == IdenSlotFormat.InWiden ||
+                 slotFormat == IdenSlotFormat.OutWiden )
             {
                 _carrierCfg.Enabled = true;
             }
@@ -108,10 +108,10 @@ namespace Agilent.SA.IdenVsa
                 _carrierCfg.Enabled = false;
             }
 
-            if ( idenBoundType == IdenSlotFormat.InRes ||
-                 idenBoundType == IdenSlotFormat.InResNew61 ||
-                 idenBoundType == IdenSlotFormat.InResNew61_T ||
-                 idenBoundType == IdenSlotFormat.InResE61 )
+            if ( slotFormat == IdenSlotFormat.InRes ||
+                 slotFormat == IdenSlotFormat.InResNew61 ||
+                 slotFormat == IdenSlotFormat.InResNew61_T ||
+                 slotFormat == IdenSlotFormat.InResE61 )
             {
                 _colorCode.Enabled = true;
             }

@@ -382,13 +382,13 @@ namespace Agilent.SA.IdenVsa
 
                 // Both the record trigger and the measurement trigger take the same computed
                 // level; these casts are not null-checked.
-                IDoubleParameter recTrigMagLevel = DataDictionary[NameStringRecord.RecTrigMagLevel] as IDoubleParameter;
-                recTrigMagLevel.DefaultValue = IdenHelper.DefaultTriggerLevel(DataDictionary);
-                recTrigMagLevel.Value = recTrigMagLevel.DefaultValue;
+                IDoubleParameter trigMagLevel = DataDictionary[NameStringRecord.RecTrigMagLevel] as IDoubleParameter;
+                trigMagLevel.DefaultValue = IdenHelper.DefaultTriggerLevel(DataDictionary);
+                trigMagLevel.Value = trigMagLevel.DefaultValue;
 
-                recTrigMagLevel = DataDictionary[NameStringMeas.TriggerMagLevel] as IDoubleParameter;
-                recTrigMagLevel.DefaultValue = IdenHelper.DefaultTriggerLevel(DataDictionary);
-                recTrigMagLevel.Value = recTrigMagLevel.DefaultValue;
+                trigMagLevel = DataDictionary[NameStringMeas.TriggerMagLevel] as IDoubleParameter;
+                trigMagLevel.DefaultValue = IdenHelper.DefaultTriggerLevel(DataDictionary);
+                trigMagLevel.Value = trigMagLevel.DefaultValue;
             }
 
             // Base start runs after the defaults, so it sees the values set above.

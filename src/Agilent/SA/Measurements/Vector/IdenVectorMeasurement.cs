@@ -130,57 +130,57 @@ namespace Agilent.SA.Measurements.Vector
         {
             IDataDictionary dd = DataDictionary;
 
-            IEnumParameter recTrigType = dd[NameStringRecord.RecTrigType] as IEnumParameter;
+            IEnumParameter trigType = dd[NameStringRecord.RecTrigType] as IEnumParameter;
             // The trigger type depends on the current slot format through IdenHelper, so this is
             // called again on every Start.
-            recTrigType.DefaultValue = IdenHelper.GetTriggerType(DataDictionary);
-            recTrigType.Value = recTrigType.DefaultValue;
+            trigType.DefaultValue = IdenHelper.GetTriggerType(DataDictionary);
+            trigType.Value = trigType.DefaultValue;
 
-            IBooleanParameter recTrigDelayEnable = dd[NameStringRecord.RecTrigDelayEnable] as IBooleanParameter;
-            recTrigDelayEnable.DefaultValue = true;
-            recTrigDelayEnable.Value = recTrigDelayEnable.DefaultValue;
+            IBooleanParameter trigEnable = dd[NameStringRecord.RecTrigDelayEnable] as IBooleanParameter;
+            trigEnable.DefaultValue = true;
+            trigEnable.Value = trigEnable.DefaultValue;
 
-            IDoubleParameter recTrigDelayMxa = dd[NameStringRecord.RecTrigDelayMxa] as IDoubleParameter;
-            recTrigDelayMxa.DefaultValue = IdenHelper.DefaultTrigDelayForPower;
-            recTrigDelayMxa.Value = recTrigDelayMxa.DefaultValue;
+            IDoubleParameter trigTime = dd[NameStringRecord.RecTrigDelayMxa] as IDoubleParameter;
+            trigTime.DefaultValue = IdenHelper.DefaultTrigDelayForPower;
+            trigTime.Value = trigTime.DefaultValue;
 
             // The locals are reused for the holdoff parameters; each must resolve to the same
             // interface type, or the cast yields null.
-            recTrigDelayEnable = dd[NameStringRecord.RecTrigHoldoffEnable] as IBooleanParameter;
-            recTrigDelayEnable.DefaultValue = true;
-            recTrigDelayEnable.Value = recTrigDelayEnable.DefaultValue;
+            trigEnable = dd[NameStringRecord.RecTrigHoldoffEnable] as IBooleanParameter;
+            trigEnable.DefaultValue = true;
+            trigEnable.Value = trigEnable.DefaultValue;
 
-            recTrigType = dd[NameStringRecord.RecTrigHoldoffType] as IEnumParameter;
-            recTrigType.DefaultValue = TriggerHoldoffType.PulseWidth;
-            recTrigType.Value = recTrigType.DefaultValue;
+            trigType = dd[NameStringRecord.RecTrigHoldoffType] as IEnumParameter;
+            trigType.DefaultValue = TriggerHoldoffType.PulseWidth;
+            trigType.Value = trigType.DefaultValue;
 
-            recTrigDelayMxa = dd[NameStringRecord.RecTrigHoldoffMxa] as IDoubleParameter;
-            recTrigDelayMxa.DefaultValue = IdenHelper.DefaultTrigHoldOff;
-            recTrigDelayMxa.Value = recTrigDelayMxa.DefaultValue;
+            trigTime = dd[NameStringRecord.RecTrigHoldoffMxa] as IDoubleParameter;
+            trigTime.DefaultValue = IdenHelper.DefaultTrigHoldOff;
+            trigTime.Value = trigTime.DefaultValue;
 
-            recTrigType = dd[NameStringMeas.TriggerType] as IEnumParameter;
-            recTrigType.DefaultValue = IdenHelper.GetTriggerType(DataDictionary);
-            recTrigType.Value = recTrigType.DefaultValue;
+            trigType = dd[NameStringMeas.TriggerType] as IEnumParameter;
+            trigType.DefaultValue = IdenHelper.GetTriggerType(DataDictionary);
+            trigType.Value = trigType.DefaultValue;
 
-            recTrigDelayEnable = dd[NameStringNewMeas.TriggerVidDelayEnable] as IBooleanParameter;
-            recTrigDelayEnable.DefaultValue = true;
-            recTrigDelayEnable.Value = recTrigDelayEnable.DefaultValue;
+            trigEnable = dd[NameStringNewMeas.TriggerVidDelayEnable] as IBooleanParameter;
+            trigEnable.DefaultValue = true;
+            trigEnable.Value = trigEnable.DefaultValue;
 
-            recTrigDelayMxa = dd[NameStringNewMeas.TriggerVidDelay] as IDoubleParameter;
-            recTrigDelayMxa.DefaultValue = IdenHelper.DefaultTrigDelayForPower;
-            recTrigDelayMxa.Value = recTrigDelayMxa.DefaultValue;
+            trigTime = dd[NameStringNewMeas.TriggerVidDelay] as IDoubleParameter;
+            trigTime.DefaultValue = IdenHelper.DefaultTrigDelayForPower;
+            trigTime.Value = trigTime.DefaultValue;
 
-            recTrigDelayEnable = dd[NameStringNewMeas.TriggerVidHoldoffEnable] as IBooleanParameter;
-            recTrigDelayEnable.DefaultValue = true;
-            recTrigDelayEnable.Value = recTrigDelayEnable.DefaultValue;
+            trigEnable = dd[NameStringNewMeas.TriggerVidHoldoffEnable] as IBooleanParameter;
+            trigEnable.DefaultValue = true;
+            trigEnable.Value = trigEnable.DefaultValue;
 
-            recTrigType = dd[NameStringNewMeas.TriggerVidHoldoffType] as IEnumParameter;
-            recTrigType.DefaultValue = TriggerHoldoffType.TimeDelay;
-            recTrigType.Value = recTrigType.DefaultValue;
+            trigType = dd[NameStringNewMeas.TriggerVidHoldoffType] as IEnumParameter;
+            trigType.DefaultValue = TriggerHoldoffType.TimeDelay;
+            trigType.Value = trigType.DefaultValue;
 
-            recTrigDelayMxa = dd[NameStringNewMeas.TriggerVidHoldoff] as IDoubleParameter;
-            recTrigDelayMxa.DefaultValue = IdenHelper.DefaultTrigHoldOff;
-            recTrigDelayMxa.Value = recTrigDelayMxa.DefaultValue;
+            trigTime = dd[NameStringNewMeas.TriggerVidHoldoff] as IDoubleParameter;
+            trigTime.DefaultValue = IdenHelper.DefaultTrigHoldOff;
+            trigTime.Value = trigTime.DefaultValue;
         }
 
         private void InitializeWindow()
