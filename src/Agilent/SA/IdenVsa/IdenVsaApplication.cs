@@ -377,7 +377,7 @@ namespace Agilent.SA.IdenVsa
                 stepFrequencyAuto.Value = stepFrequencyAuto.DefaultValue;
 
                 IFrequencyParameter stepFrequency = DataDictionary.SafeGet<IFrequencyParameter>(NameStringMeas.InputCenterStep);
-                stepFrequency.DefaultValue = 25000;
+                stepFrequency.DefaultValue = IdenHelper.CenterFreqStep;
                 stepFrequency.Value = stepFrequency.DefaultValue;
 
                 // Both the record trigger and the measurement trigger take the same computed
